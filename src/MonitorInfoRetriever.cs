@@ -436,7 +436,7 @@ namespace Torritix.TechHub.Plugins
         private static ScreenResolution GetCurrentResolutionSettings(string deviceName)
         {
             // Asks for the mode now in use rather than a stored registry mode.
-            const int EnumCurrentSettings = -2;
+            const int EnumCurrentSettings = -1;
             User32.DevMode devMode = default;
             // The size field must be set before the call for the struct to be filled.
             devMode.Size = (ushort)Marshal.SizeOf(devMode);
