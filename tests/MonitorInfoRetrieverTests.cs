@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Google.Protobuf.WellKnownTypes;
 using Stubs;
+using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Xunit;
 
@@ -42,7 +43,27 @@ namespace Torritix.TechHub.Plugins.Tests
             Assert.Equal(Timestamp.FromDateTime(new DateTime(2023, 3, 14, 0, 0, 0, DateTimeKind.Utc)), external.Info.DriverDate);
             Assert.False(external.Info.IsInternalMonitor);
             Assert.Equal(Sha256("TRX" + "2023" + "4123" + "7CK1PQ3" + "45" + "TRX P2725"), external.Info.MonitorId);
+            Assert.Equal(ColorEncodingFormat.Rgb444YCrCb444, external.Info.ColorEncodingFormat);
             Assert.Contains("Fail to get monitor2 info, skip to next.", _log.ToString());
+        }
+
+        [Fact]
+        public void GetAllMonitors_WhenLookupsMatchNothing_KeepsTheMonitorWithoutThoseFields()
+        {
+            var monitor = Assert.Single(GetAllMonitors("unmatched-machine.json"));
+
+            // Index 1 has no Device Parameters key, so it is left out.
+            Assert.Contains("Fail to get monitor1 info, skip to next.", _log.ToString());
+            // Analog EDID encoding code 1 stays below the digital range.
+            Assert.Equal(ColorEncodingFormat.Rgb, monitor.Info.ColorEncodingFormat);
+            // The only WmiMonitorID instance is another monitor's.
+            Assert.Null(monitor.Info.MonitorId);
+            Assert.Contains("Unable to find a correspond MonitorId instance", _log.ToString());
+            // The driver key matches no display device.
+            Assert.Null(monitor.Info.HorizontalResolution);
+            Assert.Contains("No screen resolution data found for the monitor with index 0", _log.ToString());
+            // Target 260 matches the device key's UID260, but its path is not an internal one.
+            Assert.False(monitor.Info.IsInternalMonitor);
         }
 
         private System.Collections.Generic.List<MonitorInfoEx> GetAllMonitors(string machineFile)
