@@ -103,7 +103,7 @@ namespace Torritix.TechHub.Plugins
 
         public bool IsPreferredTimingModeIncludesNativeInformation => (_edid[24] & 0x02) != 0;
 
-        public bool IsDisplayContinousFrequency => (_edid[24] & 0x01) != 0;
+        public bool IsDisplayContinuousFrequency => (_edid[24] & 0x01) != 0;
 
         private bool HasDigitalInputCodes => IsDigital && EdidVersion >= new Version(1, 4);
 

@@ -72,19 +72,19 @@ namespace Torritix.TechHub.Plugins
 
                     // The EDID value is returned as raw bytes; a value of another registry type
                     // yields null through the as-cast.
-                    var Edid = deviceParametersRegKey.GetValue("EDID");
-                    if (Edid == null)
+                    var edid = deviceParametersRegKey.GetValue("EDID");
+                    if (edid == null)
                     {
                         _log.Error("Failure during the collection of Monitor information.").Debug($"GetEDIDByIndex: Registry value EDID does not exist under {fullDeviceParametersPath}.");
                         return null;
                     }
 
-                    return Edid as byte[];
+                    return edid as byte[];
                 }
             }
         }
 
-        private static string GetHarwareIdByIndex(int index)
+        private static string GetHardwareIdByIndex(int index)
         {
             string devicePath;
             using (var registryKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
@@ -98,21 +98,21 @@ namespace Torritix.TechHub.Plugins
                 // Opening the device key is not null-checked, so a missing key throws here and the
                 // caller's catch turns it into a skipped monitor.
                 var hardwareIds = enumRegKey.GetValue("HardwareID") as string[];
-                var friendlyName = hardwareIds?.FirstOrDefault();
-                if (string.IsNullOrEmpty(friendlyName))
+                var hardwareId = hardwareIds?.FirstOrDefault();
+                if (string.IsNullOrEmpty(hardwareId))
                 {
                     return string.Empty;
                 }
 
                 // Drops the enumerator prefix, e.g. "MONITOR\ABC1234" becomes "ABC1234"; a string
                 // with no backslash is kept whole.
-                var backslashIndex = friendlyName.IndexOf('\\');
+                var backslashIndex = hardwareId.IndexOf('\\');
                 if (backslashIndex != -1)
                 {
-                    friendlyName = friendlyName[(backslashIndex + 1)..];
+                    hardwareId = hardwareId[(backslashIndex + 1)..];
                 }
 
-                return friendlyName;
+                return hardwareId;
             }
         }
 
@@ -210,7 +210,7 @@ namespace Torritix.TechHub.Plugins
                         refreshRate = managementObject.GetValueOrDefault<string>("RefreshRate");
                     }
 
-                    var monitorInfoHardwareId = GetHarwareIdByIndex(index);
+                    var monitorInfoHardwareId = GetHardwareIdByIndex(index);
 
                     var monitorInfo = new MonitorInfo
                     {
@@ -237,7 +237,7 @@ namespace Torritix.TechHub.Plugins
                     monitorInfo.SignalType = Enum.Parse<SignalType>(typeValue.ToString());
 
                     // enum DisplayFrequencyType starts from 1
-                    typeValue = Convert.ToInt32(edidParser.IsDisplayContinousFrequency) + 1;
+                    typeValue = Convert.ToInt32(edidParser.IsDisplayContinuousFrequency) + 1;
                     monitorInfo.DisplayFrequencyType = Enum.Parse<DisplayFrequencyType>(typeValue.ToString());
                     monitorInfo.IsPreferredTimingModeIncludesNativeInformation = edidParser.IsPreferredTimingModeIncludesNativeInformation;
                     monitorInfo.IsStandardSRgbColorSpace = edidParser.IsStandardSRgbColorSpace;
@@ -308,7 +308,7 @@ namespace Torritix.TechHub.Plugins
         /// <summary>
         /// Gets the mappings for paths and source identifiers in the current session.
         /// </summary>
-        /// <returns>Targert ID for internal monitor.</returns>
+        /// <returns>Target ID for internal monitor.</returns>
         private uint? GetInternalMonitorId()
         {
             uint pathCount = 0;
@@ -375,7 +375,7 @@ namespace Torritix.TechHub.Plugins
             _log.Debug($"{nameof(GetAllMonitors)}: The number of active monitor is {monitorCount}.");
 
             // Failed indexes are skipped, so the list may hold fewer entries than Count.
-            var allGpus = new List<MonitorInfoEx>(monitorCount);
+            var allMonitors = new List<MonitorInfoEx>(monitorCount);
 
             foreach (var index in Enumerable.Range(0, monitorCount))
             {
@@ -386,10 +386,10 @@ namespace Torritix.TechHub.Plugins
                 }
                 else
                 {
-                    allGpus.Add(monitorInfo);
+                    allMonitors.Add(monitorInfo);
                 }
             }
-            return allGpus;
+            return allMonitors;
         }
         private static int ReadIntegerValueFromRegistry(string path, string name)
         {

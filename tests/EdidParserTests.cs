@@ -32,7 +32,7 @@ namespace Torritix.TechHub.Plugins.Tests
             Assert.Equal((2, 5), (edid.ColorBitDepthCode, edid.DviStandardSupportCode));
             Assert.Equal(2u, edid.ColorEncodingFormatCode);
             Assert.Equal((true, false, true), (edid.IsStandbyModeSupported, edid.IsSuspendModeSupported, edid.IsActiveOffSupported));
-            Assert.Equal((true, false, true), (edid.IsStandardSRgbColorSpace, edid.IsPreferredTimingModeIncludesNativeInformation, edid.IsDisplayContinousFrequency));
+            Assert.Equal((true, false, true), (edid.IsStandardSRgbColorSpace, edid.IsPreferredTimingModeIncludesNativeInformation, edid.IsDisplayContinuousFrequency));
         }
 
         [Fact]
