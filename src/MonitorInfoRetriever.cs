@@ -58,11 +58,11 @@ namespace Torritix.TechHub.Plugins
         {
             // The Enum key lists device instance paths under value names "0", "1", ..., so the
             // index picks one enumerated monitor.
-            using (var registryKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
+            using (var registryKey = RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
             {
-                string deviceKey = Torritix.Client.Framework.Common.RegistryHelper.GetRegKeyString(registryKey, $"{index}");
+                string deviceKey = RegistryHelper.GetRegKeyString(registryKey, $"{index}");
                 string fullDeviceParametersPath = @"HKLM\SYSTEM\CurrentControlSet\Enum\" + deviceKey + @"\Device Parameters";
-                using (var deviceParametersRegKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(fullDeviceParametersPath))
+                using (var deviceParametersRegKey = RegistryHelper.OpenRegistryKeyFromFullName(fullDeviceParametersPath))
                 {
                     if (deviceParametersRegKey == null)
                     {
@@ -87,13 +87,13 @@ namespace Torritix.TechHub.Plugins
         private static string GetHardwareIdByIndex(int index)
         {
             string devicePath;
-            using (var registryKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
+            using (var registryKey = RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
             {
-                string deviceKey = Torritix.Client.Framework.Common.RegistryHelper.GetRegKeyString(registryKey, $"{index}");
+                string deviceKey = RegistryHelper.GetRegKeyString(registryKey, $"{index}");
                 devicePath = @"HKLM\SYSTEM\CurrentControlSet\Enum\" + deviceKey;
-            };
+            }
 
-            using (var enumRegKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(devicePath))
+            using (var enumRegKey = RegistryHelper.OpenRegistryKeyFromFullName(devicePath))
             {            
                 // Opening the device key is not null-checked, so a missing key throws here and the
                 // caller's catch turns it into a skipped monitor.
@@ -123,7 +123,7 @@ namespace Torritix.TechHub.Plugins
             // current culture's.
             DateTimeFormatInfo dateFormat = new DateTimeFormatInfo { ShortDatePattern = DRIVER_DATE_FORMAT };
 
-            using (var registryKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
+            using (var registryKey = RegistryHelper.OpenRegistryKeyFromFullName(MonitorEnumRegistryPath))
             {
                 string deviceKey = RegistryHelper.GetRegKeyString(registryKey, $"{index}");
 
@@ -158,10 +158,10 @@ namespace Torritix.TechHub.Plugins
                 var screenResolution = GetScreenResolution(driverStr);
                 if (screenResolution != null)
                 {
-                    monitorInfo.HorizontalResolution = screenResolution?.HorizontalResolution;
-                    monitorInfo.VerticalResolution = screenResolution?.VerticalResolution;
-                    monitorInfo.BitsPerPixel = screenResolution?.BitsPerPel;
-                    monitorInfo.DisplayFrequencyInHz = screenResolution?.DisplayFrequency;
+                    monitorInfo.HorizontalResolution = screenResolution.HorizontalResolution;
+                    monitorInfo.VerticalResolution = screenResolution.VerticalResolution;
+                    monitorInfo.BitsPerPixel = screenResolution.BitsPerPel;
+                    monitorInfo.DisplayFrequencyInHz = screenResolution.DisplayFrequency;
                 }
                 else
                 {
@@ -169,7 +169,7 @@ namespace Torritix.TechHub.Plugins
                 }
 
                 //{ \Enum} \ < Enumerator > \ < Device instance id >
-                Microsoft.Win32.RegistryKey regKey = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName($@"{Microsoft.Win32.Registry.LocalMachine}\{deviceInstanceId}");
+                RegistryKey regKey = RegistryHelper.OpenRegistryKeyFromFullName($@"{Registry.LocalMachine}\{deviceInstanceId}");
                 try
                 {
                     // Throws if the key or HardwareID value is missing; the finally still disposes
@@ -393,7 +393,7 @@ namespace Torritix.TechHub.Plugins
         }
         private static int ReadIntegerValueFromRegistry(string path, string name)
         {
-            using (var key = Torritix.Client.Framework.Common.RegistryHelper.OpenRegistryKeyFromFullName(path))
+            using (var key = RegistryHelper.OpenRegistryKeyFromFullName(path))
             {
                 return RegistryHelper.GetRegKeyInt(key, name, 0);
             }
@@ -440,8 +440,7 @@ namespace Torritix.TechHub.Plugins
             User32.DevMode devMode = default;
             // The size field must be set before the call for the struct to be filled.
             devMode.Size = (ushort)Marshal.SizeOf(devMode);
-            var returnVal = User32.EnumDisplaySettings(deviceName, EnumCurrentSettings, ref devMode);            
-            if (returnVal)
+            if (User32.EnumDisplaySettings(deviceName, EnumCurrentSettings, ref devMode))
             {
                 return new ScreenResolution
                 {
