@@ -251,8 +251,7 @@ namespace Torritix.TechHub.Plugins
                     if (edidParser.DviStandardSupportCode != null)
                     {
                         // The EDID code is zero-based while the enum starts at 1, hence the +1; a
-                        // code with no matching member makes Enum.Parse throw and the monitor is
-                        // dropped.
+                        // code with no matching member parses to that undefined number and is kept.
                         monitorInfo.DviStandardSupport = Enum.Parse<DviStandardSupport>((edidParser.DviStandardSupportCode + 1).ToString());
                     }
                     if (edidParser.ColorBitDepthCode != null)
